@@ -43,7 +43,7 @@ namespace BelvoNia
 
         public virtual bool LoadSPConfiguration(string strLogLocation, string strCardScheme, JObject content, string strFuncName, out string strProcName, out string[,] strInParameters, out string[,] stroutParameters)
         {
-            string strLicenseLocation = strLogLocation + @"\" + strCardScheme + "_DB_Config.xml";
+            string strLicenseLocation = Path.Combine(strLogLocation, strCardScheme + "_DB_Config.xml");
             var objLogger = new Logger(strLogLocation, strCardScheme);
             strProcName = "";
             strInParameters = null;
@@ -133,7 +133,7 @@ namespace BelvoNia
             CSFileJobProcessor objJobProcessor;
             Channels_Process_log objChannelsLog;
 
-            bStatus = objParser.Load(strLogLocationIN + @"\" + strCSName + "_Config.xml", out strProcSelectQuery);
+            bStatus = objParser.Load(Path.Combine(strLogLocationIN, strCSName + "_Config.xml"), out strProcSelectQuery);
             if (!bStatus)
             {
                 strResMsg = "The XML Configuration was not loadded!";
@@ -189,7 +189,7 @@ namespace BelvoNia
 
             for (int iFileLoop = 0; iFileLoop < iCount; iFileLoop++)
             {
-                { objParser.InputFileName = arrFilePath[iFileLoop].Substring(arrFilePath[iFileLoop].LastIndexOf("\\") + 1); }
+                { objParser.InputFileName = Path.GetFileName(arrFilePath[iFileLoop]); }
                 if (!objJobProcessor.CheckPreviousDayFileProcessed(strProcDate, objParser.ChannelNo.ToString().Trim()))
                 {
                     strResMsg = "While Running for Date <" + strProcDate + ">, previous day file is not Processed!";
