@@ -292,6 +292,7 @@ namespace BelvoNia
                     if (astrInsertStatement[iLoop] == null)
                     {
                         objChannelsLog.TOTAL_RECORDS--;
+                        iLoop++;
                         continue;
                     }
                     StringBuilder str = new StringBuilder(iTemp);
@@ -302,6 +303,8 @@ namespace BelvoNia
                         if (astrInsertStatement[iLoop] == null)
                         {
                             objChannelsLog.TOTAL_RECORDS--;
+                            if (++iLoop >= astrInsertStatement.Count())
+                                break;
                             continue;
                         }
                         str.Append(astrInsertStatement[iLoop] + ";\n");
