@@ -43,7 +43,7 @@ namespace BelvoNia
 
         public virtual bool LoadSPConfiguration(string strLogLocation, string strCardScheme, JObject content, string strFuncName, out string strProcName, out string[,] strInParameters, out string[,] stroutParameters)
         {
-            string strLicenseLocation = Path.Combine(strLogLocation, strCardScheme + "_DB_Config.xml");
+            string strDBConfigLocation = Path.Combine(strLogLocation, strCardScheme + "_DB_Config.xml");
             var objLogger = new Logger(strLogLocation, strCardScheme);
             strProcName = "";
             strInParameters = null;
@@ -57,7 +57,7 @@ namespace BelvoNia
                 }
                 XmlElement root;
                 XmlDocument doc = new XmlDocument();
-                doc.Load(strLicenseLocation);
+                doc.Load(strDBConfigLocation);
                 root = doc.DocumentElement;
 
                 if (root != null && root.ChildNodes.Count > 0)
