@@ -127,7 +127,7 @@ namespace BelvoNia
         {
             string strProcSelectQuery = "";
             bool bStatus;
-            int iTemp, iCount;
+            int iNoOfBulkInserts, iCount;
             string[] astrInsertStatement;
             CSGenericParser objParser = new CSGenericParser(strLogLocationIN, strProcDate);
             CSFileJobProcessor objJobProcessor;
@@ -276,9 +276,9 @@ namespace BelvoNia
                     return -12;
                 }
 
-                iTemp = objParser.NoOfBulkInserts == 0 ? 1 : objParser.NoOfBulkInserts;
-                if (iTemp > astrInsertStatement.Count() || iTemp < 0)
-                    iTemp = astrInsertStatement.Count();
+                iNoOfBulkInserts = objParser.NoOfBulkInserts == 0 ? 1 : objParser.NoOfBulkInserts;
+                if (iNoOfBulkInserts > astrInsertStatement.Count() || iNoOfBulkInserts < 0)
+                    iNoOfBulkInserts = astrInsertStatement.Count();
 
                 objChannelsLog.TOTAL_RECORDS = astrInsertStatement.Count();
                 objChannelsLog.RECORDS_LOADED = 0;
@@ -295,10 +295,10 @@ namespace BelvoNia
                         iLoop++;
                         continue;
                     }
-                    StringBuilder str = new StringBuilder(iTemp);
+                    StringBuilder str = new StringBuilder(iNoOfBulkInserts);
                     str.Append("begin ");
                     int iBatchCount = 0; bool flagStat;
-                    for (int i = 0; i < astrInsertStatement.Count() / iTemp; i++)
+                    for (int i = 0; i < astrInsertStatement.Count() / iNoOfBulkInserts; i++)
                     {
                         if (astrInsertStatement[iLoop] == null)
                         {
@@ -367,17 +367,17 @@ namespace BelvoNia
                     objParser.objLogger.LogMsg("Before Executing Procedure 2 for Populating To Transaction Table ");
                     if (LoadSPConfiguration(strLogLocationIN, objParser.CardScheme, spcontent, objParser.FetchSPName, out spName, out inPara, out outPara))
                     {
-                        string resultRprocess;
+                        string resultProcess;
                         try
                         {
-                            DataTable resultSet = objJobProcessor.localDB.GetDataTableFromSP(spName, inPara, outPara, out resultRprocess);
-                            if (resultRprocess.ToUpper().Equals("SUCCESSFUL"))
+                            DataTable resultSet = objJobProcessor.localDB.GetDataTableFromSP(spName, inPara, outPara, out resultProcess);
+                            if (resultProcess.ToUpper().Equals("SUCCESSFUL"))
                             {
                                 objParser.objLogger.LogMsg("Transactions are successfully filled to Main table. ");
                                 objChannelsLog.PROCESSING_STATUS = "002";
                             }
                             else
-                                objParser.objLogger.LogMsg("Transactions could not be filled to Main table, with exception message as " + resultRprocess);
+                                objParser.objLogger.LogMsg("Transactions could not be filled to Main table, with exception message as " + resultProcess);
                         }
                         catch (Exception e)
                         {
