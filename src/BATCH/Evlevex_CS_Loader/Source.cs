@@ -189,8 +189,8 @@ namespace BelvoNia
 
             for (int iFileLoop = 0; iFileLoop < iCount; iFileLoop++)
             {
-                { objParser.InputFileName = Path.GetFileName(arrFilePath[iFileLoop]); }
-                if (!objJobProcessor.CheckPreviousDayFileProcessed(strProcDate, objParser.ChannelNo.ToString().Trim()))
+                objParser.InputFileName = Path.GetFileName(arrFilePath[iFileLoop]);
+                if (!objJobProcessor.CheckPreviousDayFileProcessed(strProcDate, objParser.ChannelNo.Trim()))
                 {
                     strResMsg = "While Running for Date <" + strProcDate + ">, previous day file is not Processed!";
                     if (!objJobProcessor.EndApplicationJob(strResMsg, objJobProcessor.GetJobName(objParser.CardScheme)))
@@ -200,7 +200,7 @@ namespace BelvoNia
                     }
                     return -7;
                 }
-                if (objJobProcessor.CheckFileProcessed(objParser.InputFileName, objParser.ChannelNo.ToString().Trim()))
+                if (objJobProcessor.CheckFileProcessed(objParser.InputFileName, objParser.ChannelNo.Trim()))
                 {
                     strResMsg = "File is Already Processed!";
                     if (!objJobProcessor.EndApplicationJob(strResMsg, objJobProcessor.GetJobName(objParser.CardScheme)))
@@ -210,7 +210,7 @@ namespace BelvoNia
                     }
                     return -7;
                 }
-                if (objJobProcessor.CheckFileInProcess(objParser.InputFileName, objParser.ChannelNo.ToString().Trim()))
+                if (objJobProcessor.CheckFileInProcess(objParser.InputFileName, objParser.ChannelNo.Trim()))
                 {
                     strResMsg = "File is In Process!";
                     if (!objJobProcessor.EndApplicationJob(strResMsg, objJobProcessor.GetJobName(objParser.CardScheme)))
