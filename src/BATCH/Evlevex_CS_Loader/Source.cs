@@ -286,9 +286,8 @@ namespace BelvoNia
                 objParser.objLogger.LogMsg("Start Preparing Batch Statements ");
 
                 int iAffected;
-                for (int iLoop = 1; iLoop <= astrInsertStatement.Count(); iLoop++)
+                for (int iLoop = 0; iLoop < astrInsertStatement.Count();)
                 {
-                    iLoop--;
                     if (astrInsertStatement[iLoop] == null)
                     {
                         objChannelsLog.TOTAL_RECORDS--;
